@@ -1,5 +1,6 @@
 namespace Lannera.Afx.ActiveX.DocumentScanner
 {
+    using Interop.Wiaaut;
     using System;
 
     /// <summary>
@@ -32,6 +33,27 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
             {
                 this._type = value;
             }
+        }
+
+        /// <summary>
+        /// Scans the first item of the scanner the user selects through WIA at this DPI and Type
+        /// (the current intent) and hands the TIFF back through file. No device, or a failed
+        /// transfer, throws.
+        /// </summary>
+        public bool AcquireImage(ref ImageFile file)
+        {
+            Device device = new CommonDialog().ShowSelectDevice(WiaDeviceType.ScannerDeviceType, false, false);
+            Item item = device.Items[1];
+            this.SetProperty(item, "6146", this._type);
+            this.SetProperty(item, "6147", this._dpi);
+            this.SetProperty(item, "6148", this._dpi);
+            file = item.Transfer(FormatID.wiaFormatTIFF) as ImageFile;
+            return file != null;
+        }
+
+        private void SetProperty(Item item, object id, object value)
+        {
+            item.Properties.get_Item(ref id).set_Value(ref value);
         }
     }
 }
