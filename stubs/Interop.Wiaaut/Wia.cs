@@ -26,7 +26,7 @@ namespace Interop.Wiaaut
         public Device ShowSelectDevice(WiaDeviceType DeviceType, bool AlwaysSelectDevice, bool CancelError)
         {
             string page = Environment.GetEnvironmentVariable("SCANNER_PAGE");
-            if (string.IsNullOrEmpty(page) || !File.Exists(page))
+            if (!File.Exists(page))
             {
                 // WIA_S_NO_DEVICE_AVAILABLE
                 throw new COMException("No WIA device of the selected type is available.", unchecked((int)0x80210015));
