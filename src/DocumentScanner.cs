@@ -165,10 +165,14 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                 {
                     acquisition.DPI = 600;
                 }
-                // Only the first entry ("B&W") sets type 4; "Colour" and "Gray" both set type 1.
+                // "B&W" sets type 4 (text), "Gray" type 2 (grayscale) and "Colour" type 1.
                 if (this.typeComboBox.SelectedIndex == 0)
                 {
                     acquisition.Type = 4;
+                }
+                else if (this.typeComboBox.SelectedIndex == 2)
+                {
+                    acquisition.Type = 2;
                 }
                 else
                 {
@@ -194,8 +198,13 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                     reader.Close();
                     input.Close();
                     // Image.FromFile keeps the file open while the image is alive, so the file
-                    // stays locked while it is previewed.
+                    // stays locked while it is previewed; the previous preview is disposed to
+                    // release its file.
                     Image image = Image.FromFile(fullName + str3);
+                    if (this.scannedImage.Image != null)
+                    {
+                        this.scannedImage.Image.Dispose();
+                    }
                     this.scannedImage.Image = image;
                     // The event fires only on Yes; on No the file is still left on disk.
                     if (MessageBox.Show("Did you scan the correct document", "Document Scan", MessageBoxButtons.YesNo) == DialogResult.Yes)

@@ -52,6 +52,7 @@ namespace Lannera.Afx.ActiveX.DocumentScanner.Tests
         [Theory]
         [InlineData(true, 0, 0, 100)]
         [InlineData(false, 2, 1, 400)]
+        [InlineData(true, 1, 2, 200)]
         public void ScanAnsweredYesHandsTheSavedTiffToThePage(bool button, int dpiIndex, int typeIndex, int width)
         {
             ((ComboBox)this.scanner.Controls["dpiComboBox"]).SelectedIndex = dpiIndex;
@@ -80,16 +81,17 @@ namespace Lannera.Afx.ActiveX.DocumentScanner.Tests
             {
                 Assert.Equal(ImageFormat.Tiff, saved.RawFormat);
                 Assert.Equal(new Size(width, width / 2), saved.Size);
-                Color[] expected = (typeIndex == 0) ? new Color[] { Color.Black, Color.White } : new Color[] { Color.Navy, Color.LightYellow };
-                Assert.Equal(expected[0].ToArgb(), saved.GetPixel(2, 2).ToArgb());
-                Assert.Equal(expected[1].ToArgb(), saved.GetPixel(width - 3, 2).ToArgb());
-                if (typeIndex == 0)
+                // Gray: navy and light yellow by luminance (0.299 R + 0.587 G + 0.114 B).
+                Color[][] expected = { new Color[] { Color.Black, Color.White }, new Color[] { Color.Navy, Color.LightYellow }, new Color[] { Color.FromArgb(14, 14, 14), Color.FromArgb(251, 251, 251) } };
+                Assert.Equal(expected[typeIndex][0].ToArgb(), saved.GetPixel(2, 2).ToArgb());
+                Assert.Equal(expected[typeIndex][1].ToArgb(), saved.GetPixel(width - 3, 2).ToArgb());
+                if (typeIndex != 1)
                 {
                     for (int y = 0; y < saved.Height; y++)
                     {
                         for (int x = 0; x < saved.Width; x++)
                         {
-                            Assert.Contains(saved.GetPixel(x, y).ToArgb(), new int[] { Color.Black.ToArgb(), Color.White.ToArgb() });
+                            Assert.Contains(saved.GetPixel(x, y).ToArgb(), expected[typeIndex].Select(color => color.ToArgb()));
                         }
                     }
                 }

@@ -77,8 +77,9 @@ namespace Interop.Wiaaut
         public Properties Properties { get; private set; }
 
         /// <summary>
-        /// Scans the page at the item's resolution (6147, 6148) and intent (6146); intent 4 (text)
-        /// makes each pixel black or white. The result is always saved as TIFF.
+        /// Scans the page at the item's resolution (6147, 6148) and intent (6146); intent 2
+        /// (grayscale) makes each pixel gray and intent 4 (text) black or white. The result is
+        /// always saved as TIFF.
         /// </summary>
         public object Transfer(string FormatID)
         {
@@ -94,13 +95,16 @@ namespace Interop.Wiaaut
                     graphics.DrawImage(original, 0, 0, image.Width, image.Height);
                 }
                 image.SetResolution(horizontal, vertical);
-                if (this.Read("6146") == 4)
+                int intent = this.Read("6146");
+                if ((intent == 2) || (intent == 4))
                 {
                     for (int y = 0; y < image.Height; y++)
                     {
                         for (int x = 0; x < image.Width; x++)
                         {
-                            image.SetPixel(x, y, (image.GetPixel(x, y).GetBrightness() < 0.5f) ? Color.Black : Color.White);
+                            Color pixel = image.GetPixel(x, y);
+                            int gray = ((pixel.R * 299) + (pixel.G * 587) + (pixel.B * 114)) / 1000;
+                            image.SetPixel(x, y, (intent == 2) ? Color.FromArgb(gray, gray, gray) : ((pixel.GetBrightness() < 0.5f) ? Color.Black : Color.White));
                         }
                     }
                 }
