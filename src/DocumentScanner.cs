@@ -148,8 +148,8 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                 // Files go under the user's documents folder in a fixed subfolder, with a random
                 // name per scan so earlier scans are not overwritten.
                 string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                string fullName = folderPath + @"\Legitimate\ScannedDocuments\";
-                string str3 = Path.ChangeExtension(Path.GetRandomFileName(), ".tiff");
+                string directoryLocation = folderPath + @"\Legitimate\ScannedDocuments\";
+                string fileName = Path.ChangeExtension(Path.GetRandomFileName(), ".tiff");
                 this.startScanButton.Enabled = false;
                 this.statusLabel.Text = "Acquiring image from scanner...";
                 // Any index other than 0 or 1 falls through to 600 DPI.
@@ -180,17 +180,17 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                 }
                 if (acquisition.AcquireImage(ref file))
                 {
-                    this.statusLabel.Text = "Saving image to " + fullName + str3 + "...";
+                    this.statusLabel.Text = "Saving image to " + directoryLocation + fileName + "...";
                     // Refresh repaints the label now, because the save below runs on the UI thread
                     // and nothing repaints until it ends.
                     this.statusLabel.Refresh();
-                    if (!Directory.Exists(fullName))
+                    if (!Directory.Exists(directoryLocation))
                     {
-                        Directory.CreateDirectory(fullName);
+                        Directory.CreateDirectory(directoryLocation);
                     }
-                    file.SaveFile(fullName + str3);
-                    long length = new FileInfo(fullName + str3).Length;
-                    FileStream input = new FileStream(fullName + str3, FileMode.Open, FileAccess.Read);
+                    file.SaveFile(directoryLocation + fileName);
+                    long length = new FileInfo(directoryLocation + fileName).Length;
+                    FileStream input = new FileStream(directoryLocation + fileName, FileMode.Open, FileAccess.Read);
                     BinaryReader reader = new BinaryReader(input);
                     // The cast to int limits the read to files under 2 GB; a 3 MB TIFF becomes a 6
                     // MB hex string when passed on.
@@ -200,7 +200,7 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                     // Image.FromFile keeps the file open while the image is alive, so the file
                     // stays locked while it is previewed; the previous preview is disposed to
                     // release its file.
-                    Image image = Image.FromFile(fullName + str3);
+                    Image image = Image.FromFile(directoryLocation + fileName);
                     if (this.scannedImage.Image != null)
                     {
                         this.scannedImage.Image.Dispose();
@@ -214,7 +214,7 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                         FileAcquiredHandler fileAcquiredEvent = this.FileAcquired;
                         if (fileAcquiredEvent != null)
                         {
-                            fileAcquiredEvent(fullName, str3, ByteFunctions.ByteArrayToHexString(buffer), this._callBackData);
+                            fileAcquiredEvent(directoryLocation, fileName, ByteFunctions.ByteArrayToHexString(buffer), this._callBackData);
                         }
                     }
                 }
@@ -223,9 +223,8 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
                     MessageBox.Show("Scan failed. Please try again");
                 }
             }
-            catch (Exception exception)
+            catch (Exception ex)
             {
-                Exception ex = exception;
                 MessageBox.Show("Error:" + ex.Message);
             }
             // Runs after success and after a caught error alike, so the button is always enabled
