@@ -7,42 +7,41 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
     {
         public static string ByteArrayToHexString(byte[] buf)
         {
-            string str;
+            string hex;
             // A null or empty buffer returns null rather than an empty string.
             if ((buf != null) && (buf.Length > 0))
             {
-                byte num2;
+                byte nibble;
                 int index = 0;
                 StringBuilder builder = new StringBuilder(buf.Length * 2);
                 while (index < buf.Length)
                 {
                     // The high nibble is masked, shifted down and masked again, so each byte
                     // yields exactly two uppercase digits, high first; 0x3C gives "3C".
-                    num2 = (byte)(buf[index] & 240);
-                    num2 = (byte)(num2 >> 4);
-                    num2 = (byte)(num2 & 15);
-                    builder.Append("0123456789ABCDEF"[num2]);
-                    num2 = (byte)(buf[index] & 15);
-                    builder.Append("0123456789ABCDEF"[num2]);
+                    nibble = (byte)(buf[index] & 240);
+                    nibble = (byte)(nibble >> 4);
+                    nibble = (byte)(nibble & 15);
+                    builder.Append("0123456789ABCDEF"[nibble]);
+                    nibble = (byte)(buf[index] & 15);
+                    builder.Append("0123456789ABCDEF"[nibble]);
                     index++;
                 }
-                str = builder.ToString();
+                hex = builder.ToString();
             }
             else
             {
-                str = null;
+                hex = null;
             }
-            return str;
+            return hex;
         }
 
         public static byte[] HexStringToByteArray(string s)
         {
             // Length is s.Length / 2, so an odd trailing character is ignored; a non-hex pair
             // makes int.Parse throw.
-            byte[] buf = new byte[((s.Length / 2) - 1) + 1];
+            byte[] buf = new byte[s.Length / 2];
             int index = 0;
-            byte[] numArray = buf;
-            while (index < numArray.Length)
+            while (index < buf.Length)
             {
                 buf[index] = (byte)int.Parse(s.Substring(2 * index, 2), NumberStyles.HexNumber);
                 index++;
