@@ -4,7 +4,7 @@ namespace Lannera.Afx.ActiveX.DocumentScanner
     using System;
 
     /// <summary>
-    /// Holds the scan settings; DPI is 150, 300 or 600 and Type is 4 or 1 as set by the control.
+    /// Holds the scan settings; DPI is 150, 300 or 600 and Type is 4, 2 or 1 as set by the control.
     /// </summary>
     public class ImageAcquisition
     {
